@@ -57,6 +57,12 @@ namespace AppServer
             return string.Join("\n", Run(sql, values, -1, out changed));
         }
 
+        /// <summary>"@p1, @p2..." for count values.</summary>
+        static string Placeholders(int count)
+        {
+            return string.Join(", ", Enumerable.Range(1, count).Select(i => "@p" + i));
+        }
+
         static string FirstColumn(string table)
         {
             return Packet("select name from pragma_table_info(@p1) where cid = 0", table);
@@ -140,7 +146,7 @@ namespace AppServer
                 string[] values = line.Split('|');
                 try
                 {
-                    Packet("insert into " + ProviderName + " values (" + string.Join(", ", values.Select((value, i) => "@p" + (i + 1))) + ")", values);
+                    Packet("insert into " + ProviderName + " values (" + Placeholders(values.Length) + ")", values);
                 }
                 catch (Exception e)
                 {
@@ -168,7 +174,7 @@ namespace AppServer
 
         public object AS_DataRequest(string ProviderName, object[] Data)
         {
-            return Packet("select * from " + ProviderName + " where " + FirstColumn(ProviderName) + " in (" + string.Join(", ", Data.Select((value, i) => "@p" + (i + 1))) + ")", Data);
+            return Packet("select * from " + ProviderName + " where " + FirstColumn(ProviderName) + " in (" + Placeholders(Data.Length) + ")", Data);
         }
     }
 }
