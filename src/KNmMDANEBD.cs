@@ -101,17 +101,11 @@ namespace KNmMDANEBD
 
                 return ReturnObject;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException tex)
             {
-                // A timeout also gets one reconnect and retry here, unlike most other methods,
-                // which report timeouts as session expiry.
-                InicializaServer();
-                object ReturnObject = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (ReturnObject == null)
-                    return System.DBNull.Value;
-
-                return ReturnObject;
+                // A timeout is reported as session expiry and not retried: the server may still
+                // apply the delta, so sending it again could apply it twice.
+                throw new System.Runtime.InteropServices.COMException(tex.GetType().FullName + Message);
             }
             catch (Exception e)
             {

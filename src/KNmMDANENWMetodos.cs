@@ -261,17 +261,11 @@ namespace KNmMDANEBD
 
                 return pRetorno;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException ex)
             {
-                // Timeouts get the same single reconnect and retry as a dropped connection.
-                InicializaServer();
-                object[] DataEjecutarSQLIN = (object[])pDataIN;
-                object[] DataEjecutarSQLOUT;
-
-                int pRetorno = com.EjecutarSQL(DataEjecutarSQLIN, out DataEjecutarSQLOUT, out pStError);
-                pDataOUT = DataEjecutarSQLOUT;
-
-                return pRetorno;
+                // A timeout is reported as an expired session and not retried: the server may
+                // already have run the statement, so sending it again could apply it twice.
+                throw new System.Runtime.InteropServices.COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

@@ -186,11 +186,13 @@ public class KNmMDANETests : IDisposable
         Sql("create table t (a)");
         Stop();
         Start("ana:secreto");
-        Assert.Equal(new object[] { "salidas", "rmt" }, Sql("select name from sqlite_master"));
+        object parameters = DBNull.Value;
+        int count;
+        Assert.Equal("salidas\nrmt", client.AS_GetRecords("", -1, out count, 0, "select name from sqlite_master", ref parameters, ref owner));
 
         Stop();
         Start("otro:clave");
-        COMException refused = Assert.Throws<COMException>(() => Sql("select 1"));
+        COMException refused = Assert.Throws<COMException>(() => client.AS_GetRecords("rmt", -1, out count, 0, "", ref parameters, ref owner));
         Assert.Equal("Usuario o contraseña incorrectos", refused.Message);
     }
 
@@ -221,17 +223,29 @@ public class KNmMDANETests : IDisposable
     }
 
     [Fact]
-    public void AS_ExecuteOnALostServerIsNotRetried()
+    public void WritesOnALostServerAreNotResent()
     {
-        Login();
-        Stop();
-        Start("ana:secreto");
         object parameters = "x";
-        Assert.Throws<COMException>(() => client.AS_Execute("rmt", "insert into rmt values (@p1)", ref parameters, ref owner));
-        KNmMDANE other = new KNmMDANE();
-        other.Set_Appserver("localhost", port.ToString());
         object rows;
         string error;
-        Assert.Equal(0, other.EjecutarSQL(new object[] { "select * from rmt" }, out rows, out error));
+        int errors;
+        // Under Mono a channel connects when it is created, and the server takes no other
+        // connection until that one starts its session.
+        Login();
+        foreach (Action<KNmMDANE> write in new Action<KNmMDANE>[] {
+            target => target.AS_Execute("rmt", "insert into rmt values (@p1)", ref parameters, ref owner),
+            target => target.AS_ApplyUpdates("rmt", "x", 0, out errors, ref owner),
+            target => target.EjecutarSQL(new object[] { "insert into rmt values ('x')" }, out rows, out error) })
+        {
+            KNmMDANE writer = new KNmMDANE();
+            writer.Set_Appserver("localhost", port.ToString());
+            Assert.Equal(0, writer.ProgramLogin(new object[] { "ana", "secreto" }, out rows, out error));
+            Stop();
+            Start("ana:secreto");
+            Assert.Throws<COMException>(() => write(writer));
+            KNmMDANE other = new KNmMDANE();
+            other.Set_Appserver("localhost", port.ToString());
+            Assert.Equal(0, other.EjecutarSQL(new object[] { "select * from rmt" }, out rows, out error));
+        }
     }
 }
