@@ -65,8 +65,10 @@ namespace KNmMDANEBD
             g_valueA = valueA;
             g_valueB = valueB;
             ServiceWrapper<ServiceReference.IKactusService> siteDiscovery = new ServiceWrapper<ServiceReference.IKactusService>(valueA, valueB);
-            // Replaces any previous channel without closing it; only Dispose closes or aborts the
-            // current one.
+            // Any previous channel is aborted, not closed, so its connection is released even when
+            // its server is gone.
+            if (com != null)
+                ((System.ServiceModel.IClientChannel)com).Abort();
             com = siteDiscovery.Channel;
         }
 
