@@ -14,7 +14,7 @@ namespace KNmMDANEBD
         /// Must be called before any other member, since every call goes through the channel it
         /// creates.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 

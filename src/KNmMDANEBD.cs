@@ -28,8 +28,8 @@ namespace KNmMDANEBD
         /// The two values last passed to Set_Appserver, kept so a reconnect can rebuild the channel
         /// with the same arguments.
         /// </summary>
-        private String g_valueA;
-        private String g_valueB;
+        private String g_host;
+        private String g_port;
 
         /// <summary>
         /// Default constructor
@@ -45,7 +45,7 @@ namespace KNmMDANEBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
 
             // A login result of 1 is treated as failure and surfaced to COM with the server's
             // error text. ProgramLogin returns 0 on a communication or timeout error, so such a
@@ -57,14 +57,14 @@ namespace KNmMDANEBD
         /// <summary>
         /// Create a Session
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
 
             // Stored before the channel is built so InicializaServer can repeat this exact setup
             // later.
-            g_valueA = valueA;
-            g_valueB = valueB;
-            ServiceWrapper<ServiceReference.IKactusService> siteDiscovery = new ServiceWrapper<ServiceReference.IKactusService>(valueA, valueB);
+            g_host = host;
+            g_port = port;
+            ServiceWrapper<ServiceReference.IKactusService> siteDiscovery = new ServiceWrapper<ServiceReference.IKactusService>(host, port);
             // Any previous channel is aborted, not closed, so its connection is released even when
             // its server is gone.
             if (com != null)
