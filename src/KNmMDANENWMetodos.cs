@@ -1,5 +1,4 @@
 using System;
-using KactusDiscovery;
 
 namespace KNmMDANEBD
 {
@@ -179,8 +178,7 @@ namespace KNmMDANEBD
             try
             {
                 object[] DataGenerarRMTIN = (object[])pDataIN;
-                int pAfec = com.GenerarRMT(DataGenerarRMTIN);
-                return pAfec;
+                return com.GenerarRMT(DataGenerarRMTIN);
             }
             catch (System.ServiceModel.FaultException fex)
             {
