@@ -132,7 +132,7 @@ namespace KNmMDANEBD
             object[] DataParams;
             // The service contract takes object[], so a single non-array value is wrapped in a
             // one-element array. Example: Params = 5 is sent as { 5 }.
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
                 DataParams = (object[])Params;
             else
             {
